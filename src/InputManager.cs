@@ -299,7 +299,12 @@ public class InputManager : MonoBehaviour
         }
 
         DpadMenuNavigationLogic();
-        LeftStickMenuNavigationLogic();
+
+        // With the dpad held the stick rests (no conflict), so it has no step to add and must not wipe the dpad's
+        if (_curDpadX == 0 && _curDpadY == 0)
+        {
+            LeftStickMenuNavigationLogic();
+        }
     }
 
     public bool StickAndDpadConflict()
