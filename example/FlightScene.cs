@@ -15,12 +15,18 @@ public class FlightScene
 
     public GameObject Ship;
     public GameObject Reticle;
+    public GameObject Camera;
     public GameObject Enemy;
     public GameObject Prefab;
     public ShipController Controller;
     public PlayerCombatInteractionController Player;
     public EnemyShipCombatInteractionController EnemyCombat;
     public ParticleSystem Flame;
+
+    public static int LiveProjectiles
+    {
+        get { return Host.Objects.Count(o => o.name == "Projectile(Clone)"); }
+    }
 
     /*------------------------------------------*/
     /* --------------- LOADING -----------------*/
@@ -41,7 +47,7 @@ public class FlightScene
         scene.Ship.layer = LayerMask.NameToLayer("Player");
         scene.Ship.AddComponent<Collider>();
         scene.Reticle = Make("Reticle", guide, new Vector3(0f, 0f, 10f));
-        GameObject camera = Make("Camera", guide, new Vector3(0f, 0f, -5f));
+        scene.Camera = Make("Camera", guide, new Vector3(0f, 0f, -5f));
 
         ParticleSystem[] flames = new ParticleSystem[2];
         for (int i = 0; i < flames.Length; i++)
@@ -52,7 +58,7 @@ public class FlightScene
         scene.Flame = flames[0];
         scene.Controller = scene.Ship.AddComponent<ShipController>();
         Host.SetField(scene.Controller, "_reticle", scene.Reticle.transform);
-        Host.SetField(scene.Controller, "_camera", camera.transform);
+        Host.SetField(scene.Controller, "_camera", scene.Camera.transform);
         Host.SetField(scene.Controller, "_rocketFlames", flames);
         Host.SetField(scene.Controller, "_barrelRollSpeed", 100f);
 
@@ -171,6 +177,6 @@ public class FlightScene
         return FormattableString.Invariant(
             $"t={Host.Time:F2} ship={Ship.transform.localPosition} angles={Ship.transform.localRotation.eulerAngles} reticle={Reticle.transform.position} flame={Flame.startSize:F2} ") +
             FormattableString.Invariant(
-            $"player={Player.health} enemy={enemy} projectiles={Host.Objects.Count(o => o.name == "Projectile(Clone)")} Break={input.Break:F2} Accel={input.Accel:F2} [{string.Join(" ", flags.Where(f => f != null))}]");
+            $"player={Player.health} enemy={enemy} projectiles={LiveProjectiles} Break={input.Break:F2} Accel={input.Accel:F2} [{string.Join(" ", flags.Where(f => f != null))}]");
     }
 }

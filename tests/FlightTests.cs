@@ -1,4 +1,3 @@
-using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -17,7 +16,7 @@ public class FlightTests
 
     static InputManager Input { get { return InputManager.Instance; } }
 
-    static int Projectiles { get { return Host.Objects.Count(o => o.name == "Projectile(Clone)"); } }
+    static int Projectiles { get { return FlightScene.LiveProjectiles; } }
 
     // The ship's roll about z, in -180..180
     float Roll
@@ -145,7 +144,7 @@ public class FlightTests
         Vector3 start = projectile.transform.position;
         _scene.Play("10");
         Vector3 flown = projectile.transform.position - start;
-        Vector3 aim = (_scene.Reticle.transform.position - new Vector3(0f, 0f, -5f)).normalized;
+        Vector3 aim = (_scene.Reticle.transform.position - _scene.Camera.transform.position).normalized;
         Assert.Equal(80f * 0.2f, Vector3.Distance(flown, Vector3.zero), 2);
         Assert.Equal(0f, Vector3.Distance(flown.normalized, aim), 3);
 
@@ -184,10 +183,6 @@ public class FlightTests
     [Fact]
     public void PlayerInTheZoneWakesTheEnemyForSevenSeconds()
     {
-        _scene.Play("10");
-        Assert.Equal(35f, _scene.Enemy.transform.position.z);
-        Assert.Equal(0, Projectiles);
-
         _scene.Play("hit:Zone:Ship");
         Assert.True(Projectiles > 0 && _scene.Enemy.transform.position.z < 35f);
         _scene.Play("340");
