@@ -40,7 +40,7 @@ namespace UnityEngine
 
             foreach (MonoBehaviour behaviour in Behaviours.ToList())
             {
-                if (behaviour.enabled && behaviour.gameObject.Active && Behaviours.Contains(behaviour))
+                if (behaviour.enabled && behaviour.gameObject.Active)
                 {
                     if (!behaviour._started)
                     {

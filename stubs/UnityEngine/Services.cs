@@ -59,14 +59,16 @@ namespace UnityEngine
 
     public static class LayerMask
     {
-        // The layer list of ProjectSettings/TagManager.asset, next to the build output; -1 for a name it lacks
+        // ProjectSettings/TagManager.asset, next to the build output, read once
+        static readonly string[] _tagManager = File.ReadAllLines(Path.Combine(System.AppContext.BaseDirectory, "ProjectSettings", "TagManager.asset"));
+
+        // The index in the file's layer list; -1 for a name it lacks
         public static int NameToLayer(string layerName)
         {
-            string[] lines = File.ReadAllLines(Path.Combine(System.AppContext.BaseDirectory, "ProjectSettings", "TagManager.asset"));
-            int first = System.Array.IndexOf(lines, "  layers:") + 1;
-            for (int i = first; first > 0 && i < lines.Length && lines[i].StartsWith("  -"); i++)
+            int first = System.Array.IndexOf(_tagManager, "  layers:") + 1;
+            for (int i = first; first > 0 && i < _tagManager.Length && _tagManager[i].StartsWith("  -"); i++)
             {
-                if (lines[i].Substring(3).Trim() == layerName)
+                if (_tagManager[i].Substring(3).Trim() == layerName)
                 {
                     return i - first;
                 }
