@@ -60,7 +60,6 @@ public class FlightScene
         Host.SetField(scene.Controller, "_reticle", scene.Reticle.transform);
         Host.SetField(scene.Controller, "_camera", scene.Camera.transform);
         Host.SetField(scene.Controller, "_rocketFlames", flames);
-        Host.SetField(scene.Controller, "_barrelRollSpeed", 100f);
 
         scene.Prefab = Make("Projectile", null, Vector3.zero);
         scene.Prefab.AddComponent<Collider>();

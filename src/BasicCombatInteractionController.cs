@@ -43,7 +43,7 @@ public abstract class CollisionListener : MonoBehaviour
                 cf.Initialize(this);
                 return;
             }
-        }else
+        }else if (_associatedCollider.gameObject != gameObject)
         {
             CollisionForwarder cf = _associatedCollider.gameObject.GetComponent<CollisionForwarder>();
             

@@ -19,7 +19,7 @@ public class ShipController : MonoBehaviour
     protected float _barrelRollWindowInSeconds = 0.5f;
 
     [SerializeField]
-    protected float _barrelRollSpeed = 4f;
+    protected float _barrelRollSpeed = 4f; // Full turns per second
 
     [SerializeField]
     protected float _barrelRollDurationInSeconds = 1.5f;
@@ -235,9 +235,9 @@ public class ShipController : MonoBehaviour
         LimitPosition();
 
         // Visual east-to-west and north-to-south transformation into desired location nose angles, percent multipliers are determined by the maximum angle we want them to go and the inputs starting from neutral input of 0f
-        _targetNoseUpDownAngle = Quaternion.Euler(transform.localRotation.x - (_noseUpDownAngleMax * InputManager.Instance.MoveVertical), 
-                                                  transform.localRotation.y + (_noseLeftRightAngleMax * InputManager.Instance.MoveHorizontal), 
-                                                  transform.localRotation.z);
+        _targetNoseUpDownAngle = Quaternion.Euler(-(_noseUpDownAngleMax * InputManager.Instance.MoveVertical), 
+                                                  _noseLeftRightAngleMax * InputManager.Instance.MoveHorizontal, 
+                                                  _barrelRolling ? transform.localRotation.eulerAngles.z : _origZrot);
         transform.localRotation = Quaternion.Lerp(transform.localRotation, _targetNoseUpDownAngle, _noseUpDownLerpSpeed * Time.deltaTime);
 
 
@@ -367,17 +367,15 @@ public class ShipController : MonoBehaviour
                 _barrelRolling = false;
             }
 
-            transform.localRotation = Quaternion.Lerp(transform.localRotation, 
-                                                      Quaternion.Euler(transform.localRotation.eulerAngles.x, 
-                                                                       transform.localRotation.eulerAngles.y, 
-                                                                       transform.localRotation.eulerAngles.z + (_barrelRollSpeed * Time.deltaTime * _barrelRollDirection)),
-                                                      Time.deltaTime * _barrelRollSpeed);
+            transform.localRotation = Quaternion.Euler(transform.localRotation.eulerAngles.x, 
+                                                       transform.localRotation.eulerAngles.y, 
+                                                       transform.localRotation.eulerAngles.z + (360f * _barrelRollSpeed * Time.deltaTime * _barrelRollDirection));
 
             if (!_barrelRolling)
             {
                 // Make sure the barrel roll result x and y are treated as the new X and Y axis
                 InitReturnFromBank(Quaternion.Euler(transform.localRotation.eulerAngles.x, 
-                                                    transform.localRotation.y, 
+                                                    transform.localRotation.eulerAngles.y, 
                                                     _origZrot));
             }
         }
@@ -426,7 +424,7 @@ public class ShipController : MonoBehaviour
         if (!InputManager.Instance.BankLeft && !InputManager.Instance.BankRight && _banking)
         {
             _banking = false;
-            InitReturnFromBank(Quaternion.Euler(transform.localRotation.eulerAngles.x, transform.localRotation.y, _origZrot));
+            InitReturnFromBank(Quaternion.Euler(transform.localRotation.eulerAngles.x, transform.localRotation.eulerAngles.y, _origZrot));
         }
     }
 

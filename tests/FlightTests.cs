@@ -28,6 +28,9 @@ public class FlightTests
         }
     }
 
+    // The ship's heading about y
+    float Yaw { get { return _scene.Ship.transform.localRotation.eulerAngles.y; } }
+
     /*------------------------------------------*/
     /* --------------- ONE TEST A JOB -----------*/
     /*------------------------------------------*/
@@ -93,6 +96,13 @@ public class FlightTests
         Assert.Equal(90f, Roll, 1);
         _scene.Play("60");
         Assert.InRange(Roll, -1f, 1f);
+
+        // Letting go keeps the heading the stick gave
+        _scene.Play("150 Horizontal=1");
+        _scene.Play("60 b4 Horizontal=1");
+        _scene.Play("52 Horizontal=1");
+        Assert.InRange(Roll, -1f, 1f);
+        Assert.True(Yaw > 15f);
     }
 
     [Fact]
@@ -102,10 +112,24 @@ public class FlightTests
         _scene.Play("b4");
         _scene.Play("1");
         _scene.Play("b4");
-        _scene.Play("40");
-        Assert.True(Roll > 30f);
+        // 4 full turns a second
+        for (int frame = 0; frame < 70; frame++)
+        {
+            float before = Roll;
+            _scene.Play("1");
+            Assert.Equal(28.8f, (Roll - before + 540f) % 360f - 180f, 1);
+        }
         _scene.Play("100");
         Assert.InRange(Roll, -1f, 1f);
+
+        // The roll ends on the heading the stick gave
+        _scene.Play("150 Horizontal=1");
+        _scene.Play("b4 Horizontal=1");
+        _scene.Play("1 Horizontal=1");
+        _scene.Play("b4 Horizontal=1");
+        _scene.Play("130 Horizontal=1");
+        Assert.InRange(Roll, -1f, 1f);
+        Assert.True(Yaw > 15f);
     }
 
     [Fact]
@@ -166,6 +190,14 @@ public class FlightTests
         _scene.Play("hit:Hull:Enemy");
         Assert.Equal(0, unit.health);
         Assert.DoesNotContain(rock, Host.Objects);
+
+        // A collider set on the unit's own object reports each contact once
+        GameObject crate = FlightScene.Make("Crate", null, new Vector3(0f, 0f, 20f));
+        unit = crate.AddComponent<BasicCombatInteractionController>();
+        Host.SetField(unit, "_associatedCollider", crate.AddComponent<Collider>());
+        crate.SetActive(true);
+        _scene.Play("hit:Crate:Enemy");
+        Assert.Equal(15, unit.health);
     }
 
     [Fact]
