@@ -385,8 +385,8 @@ public class InputManager : MonoBehaviour
             }
         }  
 
-        float curHorizStickTiltAmb = Input.GetAxis("Horizontal");
-        _curLeftStickX = Mathf.Approximately(curHorizStickTiltAmb, 0f) ? 0 : (curHorizStickTiltAmb < -0.1f) ? -1 : (curHorizStickTiltAmb > 0.1f) ? 1 : 0;
+        float curHorizStickTiltAmount = Input.GetAxis("Horizontal");
+        _curLeftStickX = Mathf.Approximately(curHorizStickTiltAmount, 0f) ? 0 : (curHorizStickTiltAmount < -0.1f) ? -1 : (curHorizStickTiltAmount > 0.1f) ? 1 : 0;
         if (_curLeftStickX != _prevLeftStickX)
         {
             switch(_curLeftStickX)
@@ -412,8 +412,8 @@ public class InputManager : MonoBehaviour
         _prevLeftStickX = _curLeftStickX;
 
         // Y next so we can do diag rejection after having matched up all the delta input values
-        float curVertStickTiltAmb = Input.GetAxis("Vertical");
-        _curLeftStickY = Mathf.Approximately(curVertStickTiltAmb, 0f) ? 0 : (curVertStickTiltAmb < -0.1f) ? -1 : (curVertStickTiltAmb > 0.1f) ? 1 : 0;
+        float curVertStickTiltAmount = Input.GetAxis("Vertical");
+        _curLeftStickY = Mathf.Approximately(curVertStickTiltAmount, 0f) ? 0 : (curVertStickTiltAmount < -0.1f) ? -1 : (curVertStickTiltAmount > 0.1f) ? 1 : 0;
         if (_curLeftStickY != _prevLeftStickY)
         {
             switch(_curLeftStickY)
