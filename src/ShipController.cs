@@ -154,7 +154,7 @@ public class ShipController : MonoBehaviour
         _timeSinceLastLeftBank = 0f;
         _timeSinceLastRightBank = 0f;
         _prevBankLeft = false;
-        _prevBankLeft = false;
+        _prevBankRight = false;
         _barrelRolling = false;
         _curBarrelRollDuration = 0f;
         _barrelRollDirection = 1f;
